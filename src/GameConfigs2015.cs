@@ -31,7 +31,7 @@ public class GameConfigs2015 : MonoBehaviour
 
     void Start()
     {
-        if(PlayerPrefs.HasKey("GivenLives") && !PlayerPrefs.HasKey("Limit") && !PlayerPrefs.HasKey("PastryCurrentVersion"))
+        if(PlayerPrefs.HasKey("GivenLives") && !PlayerPrefs.HasKey("Limit") && !PlayerPrefs.HasKey("Trainsimulator2k16CurrentVersion"))
         {
             PlayerPrefs.SetFloat("Limit",24f);
             PlayerPrefs.SetFloat("Trainsimulator2k16CurrentVersion",1.1f);
@@ -269,7 +269,7 @@ public class GameConfigs2015 : MonoBehaviour
         }
         if (dataa.Contains("bribevia3_"))
         {
-            string levelpath = dataa.Substring(7,dataa.Length-7);
+            string levelpath = dataa.Substring(10,dataa.Length-10);
             PlayerPrefs.SetInt("UnloackedLevelsCount", int.Parse(levelpath));
 
         }
