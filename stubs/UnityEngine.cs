@@ -43,7 +43,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null)
         {
             bool received = false;
-            foreach (MonoBehaviour component in components.ToList())
+            foreach (MonoBehaviour component in components)
                 received |= Call(component, methodName, value);
             if (!received)
                 Debug.LogWarning("SendMessage " + methodName + " has no receiver!");
