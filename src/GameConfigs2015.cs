@@ -216,6 +216,8 @@ public class GameConfigs2015 : MonoBehaviour
                 StartCoroutine(referrerstore(PlayerPrefs.GetString("sentref")));
 
             }
+            else
+                processingRef = false;
         }
     }
     public void onPromoCode(string dataa)

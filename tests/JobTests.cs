@@ -81,6 +81,7 @@ public class JobTests
     [Fact]
     public void ReferrerIsReportedOnce()
     {
+        Send("myreferrer", "ab");
         Send("myreferrer", "abc_def");
         Send("myreferrer", "abc_def");
 
