@@ -111,9 +111,9 @@ public class GameConfigs2015 : MonoBehaviour
 
     }
 
-    public void PlayerSigned(bool aa)
+    public void PlayerSigned(bool signedIn)
     {
-        CSignIn = aa;
+        CSignIn = signedIn;
     }
 
     void userSignedOutEvent()
@@ -220,10 +220,10 @@ public class GameConfigs2015 : MonoBehaviour
                 processingRef = false;
         }
     }
-    public void onPromoCode(string dataa)
+    public void onPromoCode(string code)
     {
-        Debug.Log("promo applied="+dataa );
-        if (dataa == "yes")
+        Debug.Log("promo applied="+code );
+        if (code == "yes")
         {
             if (string.IsNullOrEmpty(PlayerPrefs.GetString("IsPromocodeUsed", string.Empty)))
             {
@@ -245,33 +245,33 @@ public class GameConfigs2015 : MonoBehaviour
             gameConfigs.mee.jarToast("Promo Code Invalid..!");
         }
 
-        if (dataa == "bribevia335" )
+        if (code == "bribevia335" )
         {
             PlayerPrefs.SetInt("UnloackedLevelsCount",35);
 
         }
-        if (dataa == "testertimuz" )
+        if (code == "testertimuz" )
         {
             if (TesterEventIm != null)
                 TesterEventIm(true);
 
         }
 
-        if (dataa == "bribevia315")
+        if (code == "bribevia315")
         {
             PlayerPrefs.SetInt("UnloackedLevelsCount", 15);
 
         }
-        if (dataa == "timuzcoins393")
+        if (code == "timuzcoins393")
         {
                 int finalcoins = PlayerPrefs.GetInt("CoinsAvalaibleInGame");
                 finalcoins = finalcoins + 100000;
                 PlayerPrefs.SetInt("CoinsAvalaibleInGame", finalcoins);
 
         }
-        if (dataa.Contains("bribevia3_"))
+        if (code.Contains("bribevia3_"))
         {
-            string levelpath = dataa.Substring(10,dataa.Length-10);
+            string levelpath = code.Substring(10,code.Length-10);
             PlayerPrefs.SetInt("UnloackedLevelsCount", int.Parse(levelpath));
 
         }
@@ -294,11 +294,11 @@ public class GameConfigs2015 : MonoBehaviour
     }
 
 
-    IEnumerator storeEmail(string lvl)
+    IEnumerator storeEmail(string email)
     {
-        if (lvl.Contains(".xml"))
-            lvl = lvl.Split('.')[0];
-        WWW www = new WWW("http://mail-host.example/apps/emailid.php?emailid=" + lvl + "&gameno=" + gameConfigs.mee.gameXML_ID);
+        if (email.Contains(".xml"))
+            email = email.Split('.')[0];
+        WWW www = new WWW("http://mail-host.example/apps/emailid.php?emailid=" + email + "&gameno=" + gameConfigs.mee.gameXML_ID);
         yield return www;
         if (www.error == null)
         {
@@ -306,17 +306,17 @@ public class GameConfigs2015 : MonoBehaviour
 
         }
     }
-    IEnumerator referrerstore(string lvl)
+    IEnumerator referrerstore(string referrer)
     {
 
         string url;
-        if (lvl.Contains("_"))
+        if (referrer.Contains("_"))
         {
-            url= "http://referrals.example/gamedownload/download.php?download_from=" + lvl.Split('_')[0] + "&download_to=" + gameConfigs.gamePackageID + "&d_type=" + lvl.Split('_')[1];
+            url= "http://referrals.example/gamedownload/download.php?download_from=" + referrer.Split('_')[0] + "&download_to=" + gameConfigs.gamePackageID + "&d_type=" + referrer.Split('_')[1];
         }
         else
         {
-            url= "http://referrals.example/gamedownload/download.php?download_from=" + lvl + "&download_to=" + gameConfigs.gamePackageID;
+            url= "http://referrals.example/gamedownload/download.php?download_from=" + referrer + "&download_to=" + gameConfigs.gamePackageID;
         }
         WWW www = new WWW(url);
         yield return www;
@@ -371,7 +371,7 @@ public class GameConfigs2015 : MonoBehaviour
 
 
 
-    public void OnNoAdsMessageOkay(string strr)
+    public void OnNoAdsMessageOkay(string message)
     {
 
     }
@@ -466,9 +466,9 @@ public class GameConfigs2015 : MonoBehaviour
 
     }
 
-    public static IEnumerator loadImage(string imgg)
+    public static IEnumerator loadImage(string url)
     {
-        WWW www = new WWW(imgg);
+        WWW www = new WWW(url);
         yield return www;
         if (www.error == null)
         {
@@ -549,13 +549,13 @@ public class GameConfigs2015 : MonoBehaviour
 
             for (int i = 0; i < noOfApps; i++)
             {
-                XmlNode a = gameConfigs.mee.xmlDoc.SelectNodes("gameconfigs/moregame")[i];
+                XmlNode game = gameConfigs.mee.xmlDoc.SelectNodes("gameconfigs/moregame")[i];
 
-                string pgname = a.Attributes.GetNamedItem("packageID").Value;
-                if (a.Attributes.GetNamedItem("downloadcoins") != null && a.Attributes.GetNamedItem("downloadcoins").Value != string.Empty)
+                string pgname = game.Attributes.GetNamedItem("packageID").Value;
+                if (game.Attributes.GetNamedItem("downloadcoins") != null && game.Attributes.GetNamedItem("downloadcoins").Value != string.Empty)
                 {
                     FreeCashGames.Add(pgname);
-                    string str = a.Attributes.GetNamedItem("downloadcoins").Value;
+                    string str = game.Attributes.GetNamedItem("downloadcoins").Value;
                     FreeCashCoins.Add(int.Parse(str));
                 }
                 else
@@ -607,9 +607,9 @@ public class GameConfigs2015 : MonoBehaviour
         print("Share_Coins " + Share_Coins);
     }
 
-    public void OnPopupClicked(string dataa)
+    public void OnPopupClicked(string answer)
     {
-        if (dataa == "yes")
+        if (answer == "yes")
         {
 
             if (IsFreeCashPopupOpened)
