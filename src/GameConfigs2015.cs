@@ -229,9 +229,7 @@ public class GameConfigs2015 : MonoBehaviour
             {
                 PlayerPrefs.SetString("IsPromocodeUsed", "Used");
                 gameConfigs.mee.jarToast("Successfully Promo Code activated..!");
-                int finalcoins = PlayerPrefs.GetInt("CoinsAvalaibleInGame");
-                finalcoins = finalcoins + 45000;
-                PlayerPrefs.SetInt("CoinsAvalaibleInGame", finalcoins);
+                PlayerPrefs.SetInt(GameEnums.Coins, PlayerPrefs.GetInt(GameEnums.Coins) + 45000);
 
                 PromoCodeActivated = true;
             }
@@ -264,15 +262,12 @@ public class GameConfigs2015 : MonoBehaviour
         }
         if (code == "timuzcoins393")
         {
-                int finalcoins = PlayerPrefs.GetInt("CoinsAvalaibleInGame");
-                finalcoins = finalcoins + 100000;
-                PlayerPrefs.SetInt("CoinsAvalaibleInGame", finalcoins);
+                PlayerPrefs.SetInt(GameEnums.Coins, PlayerPrefs.GetInt(GameEnums.Coins) + 100000);
 
         }
         if (code.Contains("bribevia3_"))
         {
-            string levelpath = code.Substring(10,code.Length-10);
-            PlayerPrefs.SetInt("UnloackedLevelsCount", int.Parse(levelpath));
+            PlayerPrefs.SetInt(GameEnums.missionsUnlocked, int.Parse(code.Substring(10,code.Length-10)));
 
         }
 
@@ -555,8 +550,7 @@ public class GameConfigs2015 : MonoBehaviour
                 if (game.Attributes.GetNamedItem("downloadcoins") != null && game.Attributes.GetNamedItem("downloadcoins").Value != string.Empty)
                 {
                     FreeCashGames.Add(pgname);
-                    string str = game.Attributes.GetNamedItem("downloadcoins").Value;
-                    FreeCashCoins.Add(int.Parse(str));
+                    FreeCashCoins.Add(int.Parse(game.Attributes.GetNamedItem("downloadcoins").Value));
                 }
                 else
                 {
@@ -570,8 +564,8 @@ public class GameConfigs2015 : MonoBehaviour
         XmlNode rate=gameConfigs.mee.xmlDoc.SelectNodes("gameconfigs/ratepopup")[0];
         XmlNode share=gameConfigs.mee.xmlDoc.SelectNodes("gameconfigs/sharepopup")[0];
 
-        Rate_text=rate.Attributes.GetNamedItem("ratemsg").Value.ToString();
-        Rate_Coins= int.Parse(rate.Attributes.GetNamedItem("ratecoins").Value.ToString());
+        Rate_text=rate.Attributes.GetNamedItem("ratemsg").Value;
+        Rate_Coins= int.Parse(rate.Attributes.GetNamedItem("ratecoins").Value);
         string li =rate.Attributes.GetNamedItem ("levelNums").Value;
         string[] levels = new string[1];
         if(li.Contains("_")){
@@ -586,8 +580,8 @@ public class GameConfigs2015 : MonoBehaviour
             }
         }
 
-        Share_text = share.Attributes.GetNamedItem("sharemsg").Value.ToString();
-        Share_Coins = int.Parse(share.Attributes.GetNamedItem("sharecoins").Value.ToString());
+        Share_text = share.Attributes.GetNamedItem("sharemsg").Value;
+        Share_Coins = int.Parse(share.Attributes.GetNamedItem("sharecoins").Value);
 
         string lis = share.Attributes.GetNamedItem("levelNums").Value;
         string[] slevels = new string[1];
