@@ -8,13 +8,13 @@ using Xunit;
 // The tests share PlayerPrefs and the static fields of the game's scripts: they run one after another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The jobs of GameConfigs2015, each run through the scene as the example builds it and the messages its users send.
-public class JobTests
+// What GameConfigs2015 does, each part run through the scene as the example builds it and the messages its users send.
+public class GameConfigs2015Tests
 {
     static readonly WebProxy server = new WebProxy(new GameServer().Address);
     readonly StringWriter output = new StringWriter();
 
-    public JobTests()
+    public GameConfigs2015Tests()
     {
         PlayerPrefs.DeleteAll();
         HttpClient.DefaultProxy = server;
